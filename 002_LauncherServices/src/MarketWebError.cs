@@ -1,4 +1,4 @@
 namespace Launcher.Services;
 
 /// <summary>Error de la web, clasificado por tipo.</summary>
-public enum MarketWebError { None, BadLogin, NotVerified, Wait, SessionExpired, Server, Network }
+public enum MarketWebError { None, BadLogin, NotVerified, RateLimited, SessionExpired, ServerError, Network }

@@ -124,7 +124,7 @@ public sealed class UpdateService : IUpdateService
     /// </summary>
     public async Task UpdateAsync(
         IProgress<DownloadProgress>? progress = null,
-        IProgress<(int Processed, int Total, string FilePath)>? verifyProgress = null,
+        IProgress<(int completed, int total, string currentFile)>? verifyProgress = null,
         CancellationToken cancellationToken = default)
     {
         // The restart state from an earlier call is reset before anything else. The old launcher

@@ -1,0 +1,1 @@
+{ "jugadores": 42, "partidas": 7 }
