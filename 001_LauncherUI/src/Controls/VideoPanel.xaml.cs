@@ -123,7 +123,7 @@ public partial class VideoPanel : UserControl
                 ShowFallback("No hay video configurado.");
                 break;
 
-            case VideoSourceKind.DirectFile:
+            case VideoSourceKind.DirectVideo:
                 PlayDirectVideo(videoUrl);
                 break;
 

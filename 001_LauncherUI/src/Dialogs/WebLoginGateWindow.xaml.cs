@@ -52,7 +52,7 @@ public partial class WebLoginGateWindow : Window
         // the hyperlinks must keep working, so they don't start a drag.
         while (src != null && src != this)
         {
-            if (src is TextBox or PasswordBox or System.Windows.Controls.Primitives.ButtonBase
+            if (src is TextBox or System.Windows.Controls.PasswordBox or System.Windows.Controls.Primitives.ButtonBase
                 or ContentElement)
                 return;
             // VisualTreeHelper.GetParent accepts only visuals, so other elements climb the logical

@@ -796,7 +796,7 @@ public sealed class MainViewModel : ViewModelBase
 
     private void AddAccount()
     {
-        var dialog = new AccountDialog(Strings, Strings.AddAccount) { Owner = DialogOwner() };
+        var dialog = new AccountDialog(Strings, Strings.AddAccount, false) { Owner = DialogOwner() };
         if (dialog.ShowDialog() == true)
         {
             // The password is stored only when Remember is ticked.
@@ -1241,7 +1241,7 @@ public sealed class MainViewModel : ViewModelBase
             StatusMessage = "Checking files integrity...";
             // A full check runs before every launch. A mismatch kills any running game and
             // disables Launch until Update or Repair sets IsClientReady again.
-            var integrity = await _updateService.VerifyIntegrityAsync(forceFullCheck: true).ConfigureAwait(true);
+            var integrity = await _updateService.VerifyIntegrityAsync(fullCheck: true).ConfigureAwait(true);
             if (!integrity.IsValid)
             {
                 IsClientReady = false;
@@ -1499,7 +1499,7 @@ public sealed class MainViewModel : ViewModelBase
             }
 
             // Periodic checks use the non-forced mode; the launch path always forces a full check.
-            var integrity = await _updateService.VerifyIntegrityAsync(forceFullCheck: false).ConfigureAwait(true);
+            var integrity = await _updateService.VerifyIntegrityAsync(fullCheck: false).ConfigureAwait(true);
             if (!integrity.IsValid)
             {
                 IsClientReady = false;
