@@ -37,6 +37,8 @@ public class LaunchAndSettingsTests
         site.Config.UserSettings.GameLanguage = "esp";
         site.Config.UserSettings.WindowWidth = 1024;
         await Task.WhenAll(site.Config.SaveUserSettingsAsync(), site.Config.SaveUserSettingsAsync());
+        await site.Config.InitializeAsync();
+        Assert.Equal("esp", site.Config.UserSettings.GameLanguage);
 
         var again = new ConfigurationService(site.LauncherDir);
         await again.InitializeAsync();
