@@ -37,7 +37,7 @@ public sealed class ConfigurationService : IConfigurationService
             return;
         }
 
-        Config = await ReadAsync<Config>(Path.Combine(_folder, "config.json")).ConfigureAwait(false);
+        await ReloadConfigAsync().ConfigureAwait(false);
         UserSettings = await ReadAsync<UserSettings>(GetSettingsFilePath()).ConfigureAwait(false);
         if (string.IsNullOrWhiteSpace(UserSettings.InstallationFolder))
         {

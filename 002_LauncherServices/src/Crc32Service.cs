@@ -48,7 +48,7 @@ public sealed class Crc32Service : ICrc32Service
             {
                 reason = "size";
             }
-            else if (!entry.InstallOnly && !await VerifyFileAsync(path, entry.Crc32, entry.FileSize, token).ConfigureAwait(false))
+            else if (!entry.InstallOnly && !string.Equals(await ComputeFileCrc32Async(path, token).ConfigureAwait(false), entry.Crc32.Trim(), StringComparison.OrdinalIgnoreCase))
             {
                 reason = "checksum";
             }

@@ -84,7 +84,7 @@ public sealed class Site : IAsyncDisposable
     /// <summary>
     /// Publishes files on the server and a manifest that lists them with their real checksums.
     /// </summary>
-    public void Publish(string version, params (string Path, string Content, string Language, bool InstallOnly)[] files)
+    public Manifest Publish(string version, params (string Path, string Content, string Language, bool InstallOnly)[] files)
     {
         var entries = files.Select(f =>
         {
@@ -103,7 +103,9 @@ public sealed class Site : IAsyncDisposable
                 Language = f.Language
             };
         }).ToList();
-        WriteManifest(new Manifest { Version = version, Files = entries });
+        var manifest = new Manifest { Version = version, Files = entries };
+        WriteManifest(manifest);
+        return manifest;
     }
 
     public void WriteManifest(Manifest manifest) =>

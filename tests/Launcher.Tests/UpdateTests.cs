@@ -1,5 +1,3 @@
-using Launcher.Models;
-
 namespace Launcher.Tests;
 
 public class UpdateTests
@@ -130,8 +128,7 @@ public class UpdateTests
     public async Task A_file_that_fails_its_sha256_is_refused_after_a_second_try()
     {
         await using var site = await Site.StartAsync();
-        site.Publish("8.0", ("Game.dll", "real bytes", "", false));
-        var manifest = System.Text.Json.JsonSerializer.Deserialize<Manifest>(File.ReadAllText(Path.Combine(site.Root, "client", "manifest_v2.json")))!;
+        var manifest = site.Publish("8.0", ("Game.dll", "real bytes", "", false));
         manifest.Files[0].Sha256 = new string('0', 64);
         site.WriteManifest(manifest);
         site.Install("Game.dll", "old bytes!");
@@ -148,8 +145,7 @@ public class UpdateTests
     public async Task A_manifest_path_that_leaves_the_installation_is_refused()
     {
         await using var site = await Site.StartAsync();
-        site.Publish("9.0", ("evil.txt", "payload", "", false));
-        var manifest = System.Text.Json.JsonSerializer.Deserialize<Manifest>(File.ReadAllText(Path.Combine(site.Root, "client", "manifest_v2.json")))!;
+        var manifest = site.Publish("9.0", ("evil.txt", "payload", "", false));
         manifest.Files[0].RelativePath = "../escaped.txt";
         site.WriteManifest(manifest);
 
