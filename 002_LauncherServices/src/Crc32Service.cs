@@ -23,8 +23,7 @@ public sealed class Crc32Service : ICrc32Service
             return false;
         }
 
-        var actual = await ComputeFileCrc32Async(filePath, cancellationToken).ConfigureAwait(false);
-        return string.Equals(actual, expectedCrc32.Trim(), StringComparison.OrdinalIgnoreCase);
+        return await MatchesAsync(filePath, expectedCrc32, cancellationToken).ConfigureAwait(false);
     }
 
     /// <summary>
@@ -48,7 +47,7 @@ public sealed class Crc32Service : ICrc32Service
             {
                 reason = "size";
             }
-            else if (!entry.InstallOnly && !string.Equals(await ComputeFileCrc32Async(path, token).ConfigureAwait(false), entry.Crc32.Trim(), StringComparison.OrdinalIgnoreCase))
+            else if (!entry.InstallOnly && !await MatchesAsync(path, entry.Crc32, token).ConfigureAwait(false))
             {
                 reason = "checksum";
             }
@@ -58,4 +57,7 @@ public sealed class Crc32Service : ICrc32Service
         }).ConfigureAwait(false);
         return results;
     }
+
+    private async Task<bool> MatchesAsync(string filePath, string expectedCrc32, CancellationToken cancellationToken) =>
+        string.Equals(await ComputeFileCrc32Async(filePath, cancellationToken).ConfigureAwait(false), expectedCrc32.Trim(), StringComparison.OrdinalIgnoreCase);
 }
