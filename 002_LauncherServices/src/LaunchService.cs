@@ -407,7 +407,7 @@ public sealed class LaunchService : ILaunchService
                 File.SetAttributes(hostsPath, attributes & ~FileAttributes.ReadOnly);
             }
 
-            File.WriteAllLines(hostsPath, lines, System.Text.Encoding.ASCII);
+            File.WriteAllLines(hostsPath, lines, new System.Text.UTF8Encoding(false));
 
             // The original attributes are restored only after a successful write. If the write
             // throws, the file stays writable.

@@ -301,11 +301,13 @@ public sealed class UpdateService : IUpdateService
         var scriptPath = Path.Combine(Path.GetTempPath(), $"lanrozo-launcher-update-{Guid.NewGuid():N}.cmd");
         var launcherPid = Environment.ProcessId;
 
-        // Script order: wait for the PID to exit, pause one more second, copy the stage
+        // Script order: switch cmd to the UTF-8 code page the script is written in, so non-ASCII
+        // paths read as written, wait for the PID to exit, pause one more second, copy the stage
         // (subfolders included, 10 retries one second apart, local-only files excluded), restart
         // the exe if present, remove the stage, then delete the script itself.
         var script = new StringBuilder()
             .AppendLine("@echo off")
+            .AppendLine("chcp 65001 >nul")
             .AppendLine("setlocal")
             .AppendLine($"set \"STAGE={_pendingLauncherStageDirectory}\"")
             .AppendLine($"set \"TARGET={launcherDir}\"")
@@ -326,7 +328,7 @@ public sealed class UpdateService : IUpdateService
             .AppendLine("del \"%~f0\" >nul 2>nul")
             .ToString();
 
-        File.WriteAllText(scriptPath, script, Encoding.ASCII);
+        File.WriteAllText(scriptPath, script, new UTF8Encoding(false));
 
         // With UseShellExecute set, WindowStyle.Hidden is the setting that keeps the console
         // hidden.

@@ -69,12 +69,28 @@ public class UpdateTests
         await using var site = await Site.StartAsync();
         site.Publish("4.0", ("Launcher/Launcher.dll", "new launcher", "", false), ("Launcher/settings.json", "{}", "", false));
         site.Install("Launcher/Launcher.dll", "old launcher");
+        var (temp, oldTemp) = (Directory.CreateTempSubdirectory("año").FullName, Environment.GetEnvironmentVariable("TMPDIR"));
+        Environment.SetEnvironmentVariable("TMPDIR", temp);
+        try
+        {
+            await site.Update.UpdateAsync();
 
-        await site.Update.UpdateAsync();
+            Assert.True(site.Update.IsLauncherRestartRequired);
+            Assert.Equal("old launcher", File.ReadAllText(site.Installed("Launcher/Launcher.dll")));
+            Assert.False(File.Exists(site.Installed("Launcher/settings.json")));
 
-        Assert.True(site.Update.IsLauncherRestartRequired);
-        Assert.Equal("old launcher", File.ReadAllText(site.Installed("Launcher/Launcher.dll")));
-        Assert.False(File.Exists(site.Installed("Launcher/settings.json")));
+            // cmd.exe isn't here, so the restart script is only written; its paths must stay whole.
+            Record.Exception(site.Update.ApplyPendingLauncherUpdateAndRestart);
+            var script = File.ReadAllText(Directory.GetFiles(temp, "*.cmd").Single());
+            var stage = Directory.GetDirectories(temp).Single();
+            Assert.Contains("chcp 65001", script);
+            Assert.Contains($"set \"STAGE={stage}\"", script);
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("TMPDIR", oldTemp);
+            Directory.Delete(temp, true);
+        }
     }
 
     [Fact]
