@@ -20,6 +20,11 @@ public partial class WebsitePanel : UserControl
     }
 
     private bool _initialized;
+    /// <summary>
+    /// Set while the first initialization is awaited, so a Url change meanwhile doesn't start a
+    /// second one.
+    /// </summary>
+    private bool _initializing;
 
     public WebsitePanel()
     {
@@ -45,6 +50,10 @@ public partial class WebsitePanel : UserControl
         {
             if (!_initialized)
             {
+                // The running initialization navigates to the Url current when it ends.
+                if (_initializing)
+                    return;
+                _initializing = true;
                 // This is the same folder VideoPanel uses, so both views share one profile.
                 var userDataFolder = Path.Combine(
                     Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
@@ -69,7 +78,9 @@ public partial class WebsitePanel : UserControl
         }
         catch
         {
-            // Any failure, such as a missing runtime or a bad Url, shows the address as text.
+            // Any failure, such as a missing runtime or a bad Url, shows the address as text. A
+            // failed initialization is tried again on the next call.
+            _initializing = false;
             SiteWebView.Visibility = Visibility.Collapsed;
             StatusText.Text = $"No se pudo cargar la web.{Environment.NewLine}{Url}";
             StatusText.Visibility = Visibility.Visible;

@@ -16,6 +16,10 @@ public partial class WebLoginDialog : Window
     /// </summary>
     private bool _busy;
     private readonly string? _registerUrl;
+    /// <summary>
+    /// Set once the dialog is closed, e.g. cancelled while the login call is awaited.
+    /// </summary>
+    private bool _closed;
 
     public WebLoginDialog(UiStrings strings,
         Func<string, string, Task<MarketWebError>> login,
@@ -43,6 +47,7 @@ public partial class WebLoginDialog : Window
         }
 
         Loaded += (_, _) => UserBox.Focus();
+        Closed += (_, _) => _closed = true;
     }
 
     private void OnRegister(object sender, RoutedEventArgs e)
@@ -81,6 +86,8 @@ public partial class WebLoginDialog : Window
         catch { result = MarketWebError.ServerError; }
 
         _busy = false;
+        // A closed window refuses a DialogResult; the user already left it.
+        if (_closed) return;
         if (result == MarketWebError.None)
         {
             PasswordBox.Clear();

@@ -1220,11 +1220,13 @@ public sealed class MainViewModel : ViewModelBase
     {
         var image = new BitmapImage();
         image.BeginInit();
-        // Frozen like the local image so it can be used from any thread.
+        // Frozen like the local image so it can be used from any thread, unless it is still
+        // downloading, which a frozen image can't do; it then stays on the UI thread.
         image.CacheOption = BitmapCacheOption.OnLoad;
         image.UriSource = uri;
         image.EndInit();
-        image.Freeze();
+        if (image.CanFreeze)
+            image.Freeze();
         return image;
     }
 
@@ -1507,6 +1509,12 @@ public sealed class MainViewModel : ViewModelBase
                 StatusMessage = $"Security: DLLs modified after update ({integrity.InvalidFiles}). Run Update or Repair.";
                 StopIntegrityMonitor();
             }
+        }
+        catch (Exception ex)
+        {
+            // Nothing awaits this timer handler, so a failed check is logged and the next tick
+            // checks again.
+            _ = _loggingService.LogWarningAsync("Update", "Periodic integrity check failed: " + ex.Message);
         }
         finally
         {
