@@ -12,6 +12,6 @@ public interface IDownloadService
     Task DownloadFilesAsync(
         IReadOnlyList<ManifestFile> files,
         string installationFolder,
-        IProgress<Models.DownloadProgress>? progress = null,
+        IProgress<DownloadProgress>? progress = null,
         CancellationToken cancellationToken = default);
 }

@@ -127,7 +127,7 @@ public sealed class LaunchService : ILaunchService
             {
                 // These variables are set on the launcher's own environment so the started process
                 // inherits them.
-                Environment.SetEnvironmentVariable("D2R_LOGIN_PIPE", loginPipePath);
+                Environment.SetEnvironmentVariable(LoginPipe.EnvironmentVariable, loginPipePath);
             }
 
             // Signal the game that it was started by the launcher.
@@ -142,7 +142,7 @@ public sealed class LaunchService : ILaunchService
             Environment.SetEnvironmentVariable("D2R_LAUNCHER", null);
             if (!string.IsNullOrEmpty(loginPipePath))
             {
-                Environment.SetEnvironmentVariable("D2R_LOGIN_PIPE", null);
+                Environment.SetEnvironmentVariable(LoginPipe.EnvironmentVariable, null);
             }
         }
 
@@ -203,7 +203,7 @@ public sealed class LaunchService : ILaunchService
                 }
 
                 var current = key.GetValue(fullPath) as string ?? string.Empty;
-                var flags = new System.Collections.Generic.List<string>(
+                var flags = new List<string>(
                     current.Split(' ', StringSplitOptions.RemoveEmptyEntries));
 
                 // Any existing "~" is dropped and re-added at the front, so it appears once, e.g.
@@ -237,7 +237,7 @@ public sealed class LaunchService : ILaunchService
         }
     }
 
-    private void EnsureGateway(Launcher.Models.Config config, bool useTest)
+    private void EnsureGateway(Config config, bool useTest)
     {
         try
         {
@@ -253,7 +253,7 @@ public sealed class LaunchService : ILaunchService
             var switchTest = useTest && test.Length > 0;
 
             // Forma que deja el toggle nativo de Battle.net
-            var value = new System.Collections.Generic.List<string>
+            var value = new List<string>
             {
                 "1002",
                 switchTest ? "02" : "01",
@@ -323,7 +323,7 @@ public sealed class LaunchService : ILaunchService
     [DllImport("dnsapi.dll", SetLastError = false)]
     private static extern bool DnsFlushResolverCache();
 
-    private void EnsureHostsRedirect(Launcher.Models.Config config, bool useTest)
+    private void EnsureHostsRedirect(Config config, bool useTest)
     {
         try
         {
@@ -371,7 +371,7 @@ public sealed class LaunchService : ILaunchService
 
             var hostsPath = Path.Combine(Environment.SystemDirectory, "drivers", "etc", "hosts");
             var original = File.Exists(hostsPath) ? File.ReadAllLines(hostsPath) : Array.Empty<string>();
-            var lines = new System.Collections.Generic.List<string>();
+            var lines = new List<string>();
             // Every line that maps the main host is removed, including lines the launcher did not
             // add, since the marker comment is not checked.
             foreach (var line in original)

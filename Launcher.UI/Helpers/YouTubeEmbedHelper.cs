@@ -18,10 +18,9 @@ public static class YouTubeEmbedHelper
 
     public static string GetWwwFolder()
     {
-        var dir = Path.Combine(
+        return Path.Combine(
             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
             "BraveTra", "www");
-        return dir;
     }
 
     public static void ConfigureCoreWebView(CoreWebView2 core)
@@ -52,7 +51,7 @@ public static class YouTubeEmbedHelper
                 url.Contains("ytimg", StringComparison.OrdinalIgnoreCase))
             {
                 var headers = args.Request.Headers;
-                headers.SetHeader("Referer", "https://cyrinix.local/");
+                headers.SetHeader("Referer", Origin + "/");
                 headers.SetHeader("Origin", Origin);
             }
         };
@@ -87,7 +86,7 @@ public static class YouTubeEmbedHelper
         // The id is JavaScript-encoded because it sits inside a single-quoted literal, where a
         // quote could end the string. A null id becomes an empty id.
         html.AppendLine($"    videoId: '{JavaScriptEncoder.Default.Encode(videoId ?? string.Empty)}',");
-        html.AppendLine("    playerVars: { autoplay: 0, rel: 0, playsinline: 1, modestbranding: 1, controls: 1, fs: 1, iv_load_policy: 3, disablekb: 0, origin: 'https://cyrinix.local', vq: 'hd720' },");
+        html.AppendLine($"    playerVars: {{ autoplay: 0, rel: 0, playsinline: 1, modestbranding: 1, controls: 1, fs: 1, iv_load_policy: 3, disablekb: 0, origin: '{Origin}', vq: 'hd720' }},");
         html.AppendLine("    events: {");
         html.AppendLine("      onReady: function(e){");
         // Errors from the quality calls are swallowed so they cannot stop the ready handler. The

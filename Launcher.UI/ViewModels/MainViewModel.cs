@@ -1458,7 +1458,7 @@ public sealed class MainViewModel : ViewModelBase
         {
             IsClientReady = false;
             await _loggingService.LogErrorAsync("Update", "Failed to apply queued update.", ex).ConfigureAwait(true);
-            StatusMessage = ex.Message ?? "";
+            StatusMessage = ex.Message;
             SyncQueuedFlagFromService();
         }
         finally
@@ -2036,7 +2036,7 @@ public sealed class MainViewModel : ViewModelBase
 
     public int VoiceThreshold
     {
-        get => _voice?.Threshold ?? 600;
+        get => _voice?.Threshold ?? VoiceSettingsFile.DefaultThreshold;
         set
         {
             // Clamped before saving, e.g. 20 → 50 and 9000 → 8000.
